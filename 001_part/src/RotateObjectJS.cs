@@ -44,13 +44,13 @@ public class RotateObjectJS : MonoBehaviour
         {
             if (Input.GetTouch(0).phase == TouchPhase.Began)
             {
-                // startQuat is refreshed at touch start only if objectHit is already true;
-                // otherwise the previous value is kept.
+                // The ray is cast first, so a touch that hits the object starts from its rotation now.
+                Quaternion hitQuat = ShootRay();
                 if (objectHit)
                 {
                     startQuat = transform.localRotation;
                 }
-                offSetQuat = ShootRay() * startQuat;
+                offSetQuat = hitQuat * startQuat;
             }
         }
         if (Input.touchCount > 0)
