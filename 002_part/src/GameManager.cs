@@ -376,12 +376,12 @@ public class GameManager : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Advancing loads only while level stays below maxLevel (15).
+	/// Advancing loads only while level stays within maxLevel (15).
 	/// </summary>
 	public void menuNextLevel()
 	{
 		level++;
-		if (level < maxLevel) {
+		if (level <= maxLevel) {
 			setLevelData ();
 		}
 	}
