@@ -112,7 +112,7 @@ public class Scene
 		return board;
 	}
 
-	static string Stars(params GameObject[] stars)
+	public static string Stars(params GameObject[] stars)
 	{
 		return string.Concat(stars.Select(s => s.activeSelf ? '*' : '.'));
 	}
