@@ -117,6 +117,12 @@ public class Scene
 		return string.Concat(stars.Select(s => s.activeSelf ? '*' : '.'));
 	}
 
+	// The stars among a panel's children star1 to star3 that are shown.
+	public static string Stars(Transform parent)
+	{
+		return Stars(parent.FindChild("star1").gameObject, parent.FindChild("star2").gameObject, parent.FindChild("star3").gameObject);
+	}
+
 	// What the screen shows.
 	public string Show()
 	{
@@ -130,11 +136,10 @@ public class Scene
 			.Where(t => t.enabled).Select(t => t.gameObject.name + "=\"" + t.text + "\"")));
 		if (gm.panel_loading.activeInHierarchy)
 			s.AppendLine("loading: " + gm.panel_loading_text.GetComponent<Text>().text);
-		Transform win = gm.panel_win_menu.transform;
 		s.AppendLine("time: width " + gm.panel_time_line.GetComponent<RectTransform>().sizeDelta.x.ToString("0.00")
 			+ " stars " + Stars(gm.panel_time_star1, gm.panel_time_star2, gm.panel_time_star3));
 		if (gm.panel_win_menu.activeSelf)
-			s.AppendLine("win stars: " + Stars(win.FindChild("star1").gameObject, win.FindChild("star2").gameObject, win.FindChild("star3").gameObject));
+			s.AppendLine("win stars: " + Stars(gm.panel_win_menu.transform));
 		for (int i = 1; gm.panel_level.activeSelf && i <= 15; i++)
 		{
 			Transform button = gm.panel_level.transform.FindChild("Button_level_" + i);
