@@ -175,6 +175,7 @@ namespace UnityEngine
 
 		public void Rotate(Vector3 eulers) { localRotation = localRotation * Quaternion.Euler(eulers.x, eulers.y, eulers.z); }
 		public Transform FindChild(string childName) { return children.FirstOrDefault(c => c.gameObject.name == childName); }
+		public bool IsChildOf(Transform ancestor) { return this == ancestor || (parent != null && parent.IsChildOf(ancestor)); }
 	}
 
 	public class RectTransform : Transform
@@ -269,7 +270,10 @@ namespace UnityEngine
 		public Vector3 GetPoint(float distance) { return origin + direction * distance; }
 	}
 
-	public struct RaycastHit { }
+	public struct RaycastHit
+	{
+		public Transform transform;
+	}
 
 	public class SphereCollider : Component
 	{
@@ -278,20 +282,25 @@ namespace UnityEngine
 
 	public static class Physics
 	{
-		// Tests the ray against the sphere colliders of the active objects.
+		// Tests the ray against the sphere colliders of the active objects; the hit is the one whose
+		// centre is nearest along the ray.
 		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance)
 		{
 			hit = default(RaycastHit);
+			float nearest = maxDistance;
 			foreach (GameObject o in Engine.Active())
 			{
 				SphereCollider c = o.GetComponent<SphereCollider>();
 				if (c == null) continue;
 				Vector3 toCentre = c.transform.position - ray.origin;
 				float along = Vector3.Dot(toCentre, ray.direction);
-				if (along >= 0 && along <= maxDistance && (toCentre - ray.direction * along).magnitude <= c.radius)
-					return true;
+				if (along >= 0 && along <= nearest && (toCentre - ray.direction * along).magnitude <= c.radius)
+				{
+					nearest = along;
+					hit.transform = c.transform;
+				}
 			}
-			return false;
+			return hit.transform != null;
 		}
 	}
 

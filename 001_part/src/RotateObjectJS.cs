@@ -21,9 +21,9 @@ public class RotateObjectJS : MonoBehaviour
         Ray ray = Camera.main.ScreenPointToRay(Input.GetTouch(0).position);
         Quaternion quat = default(Quaternion);
         RaycastHit hit = default(RaycastHit);
-        // Any collider within 1000 units counts as a hit, not only this object. objectHit is never
-        // cleared here; only a touch ending resets it.
-        if (Physics.Raycast(ray, out hit, 1000f))
+        // Only a hit on this object, or on an object under it, counts. objectHit is never cleared
+        // here; only a touch ending resets it.
+        if (Physics.Raycast(ray, out hit, 1000f) && hit.transform.IsChildOf(transform))
         {
             objectHit = true;
         }

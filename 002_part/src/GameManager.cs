@@ -124,6 +124,7 @@ public class GameManager : MonoBehaviour
 			showCheckMessage();
 		} else {
 			Debug.Log("ERROR: " + www.error);
+			menuShowStart();
 		}
 	}
 
@@ -190,35 +191,35 @@ public class GameManager : MonoBehaviour
 	public void processJSON(string s)
 	{
 		JsonData 	jsondata = JsonMapper.ToObject(s);
-		if (jsondata["forceupdate"] != null)
+		if (jsondata.ContainsKey("forceupdate") && jsondata["forceupdate"] != null)
 		{
 			if (jsondata["forceupdate"].ToString() == "1")
 			{msg_forceupdate = 1;} else {msg_forceupdate = 0;}
 		} else {msg_forceupdate = 0;}
 		
-		if (jsondata["build"] != null)
+		if (jsondata.ContainsKey("build") && jsondata["build"] != null)
 		{
 			msg_app_version = int.Parse( jsondata["build"].ToString() );
 		}
 
-		if (jsondata["message"] != null)
+		if (jsondata.ContainsKey("message") && jsondata["message"] != null)
 		{
 			msg_text = jsondata["message"].ToString();
 		}
 		
-		if (jsondata["forcemessage"] != null)
+		if (jsondata.ContainsKey("forcemessage") && jsondata["forcemessage"] != null)
 		{
 			msg_force = int.Parse(jsondata["forcemessage"].ToString() );
 		}
 		
-		if (jsondata["messageid"] != null)
+		if (jsondata.ContainsKey("messageid") && jsondata["messageid"] != null)
 		{
 			msg_id = int.Parse( jsondata["messageid"].ToString() );
 		}
 
 		// The list from the service replaces the advert order in gameToolsLib outright, keeping
 		// the order in which the service sent it.
-		if (jsondata["adpriority"] != null)
+		if (jsondata.ContainsKey("adpriority") && jsondata["adpriority"] != null)
 		{
 			gameToolsLib.adprior = new System.Int32[jsondata["adpriority"].Count];
 			for(int i = 0; i< jsondata["adpriority"].Count; i++)
