@@ -1,5 +1,4 @@
 using UnityEngine;
-using Boo.Lang.Runtime;
 
 [System.Serializable]
 public class RotateObjectJS : MonoBehaviour
@@ -27,7 +26,7 @@ public class RotateObjectJS : MonoBehaviour
         {
             objectHit = true;
         }
-        Debug.Log(RuntimeServices.op_Addition("ObjectHit: ", objectHit));
+        Debug.Log("ObjectHit: " + objectHit);
         if (objectHit)
         {
             // The quaternion's x, y, z come from the point 10 units along the ray, and w stays 0.
@@ -66,7 +65,7 @@ public class RotateObjectJS : MonoBehaviour
             if (Input.GetTouch(0).phase == TouchPhase.Moved && objectHit == true)
             {
                 Debug.Log("Dragging ");
-                Debug.Log(RuntimeServices.op_Addition("objectHIT ", objectHit));
+                Debug.Log("objectHIT " + objectHit);
                 targetQuat = ShootRay() * offSetQuat;
                 // Slerp clamps t to 0..1. With amountToInterpolate 0.5, t reaches 1 once Time.time
                 // passes 2 seconds, so from then on the rotation lands on targetQuat.
@@ -74,7 +73,7 @@ public class RotateObjectJS : MonoBehaviour
                 transform.localRotation = tween;
                 // The next Moved frame eases from this target.
                 startQuat = targetQuat;
-                Debug.Log(RuntimeServices.op_Addition("name: ", transform.gameObject.name));
+                Debug.Log("name: " + transform.gameObject.name);
             }
         }
     }
