@@ -55,7 +55,7 @@ public class GameManager : MonoBehaviour
 	public int		maxsize = 10;
 	
 	public static GameObject[] prefabs;
-	private float tileSize = (float)(140/1f);
+	private float tileSize = 140;
 	public int possible = 0;
 	public int _xsize;
 	public int _ysize;
@@ -221,7 +221,7 @@ public class GameManager : MonoBehaviour
 		// the order in which the service sent it.
 		if (jsondata.ContainsKey("adpriority") && jsondata["adpriority"] != null)
 		{
-			gameToolsLib.adprior = new System.Int32[jsondata["adpriority"].Count];
+			gameToolsLib.adprior = new int[jsondata["adpriority"].Count];
 			for(int i = 0; i< jsondata["adpriority"].Count; i++)
 			{
 				gameToolsLib.adprior[i] = int.Parse(jsondata["adpriority"][i].ToString());
