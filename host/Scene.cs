@@ -101,9 +101,9 @@ public class Scene
 
 	public char[,] Board()
 	{
-		char[,] board = new char[9, 9];
-		for (int y = 0; y < 9; y++)
-			for (int x = 0; x < 9; x++)
+		char[,] board = new char[gm._xsize, gm._ysize];
+		for (int y = 0; y < gm._ysize; y++)
+			for (int x = 0; x < gm._xsize; x++)
 				board[x, y] = '#';
 		foreach (LevelObject hole in gm.objects.Where(o => o != null).Select(o => o.GetComponent<LevelObject>()))
 			board[hole.x, hole.y] = '.';
@@ -147,8 +147,8 @@ public class Scene
 				.Select(n => button.FindChild(n).GetComponent<Image>().sprite == gm.starOn ? '*' : '.')));
 		}
 		char[,] board = Board();
-		for (int y = 0; y < 9; y++)
-			s.AppendLine(string.Concat(Enumerable.Range(0, 9).Select(x => board[x, y])));
+		for (int y = 0; y < gm._ysize; y++)
+			s.AppendLine(string.Concat(Enumerable.Range(0, gm._xsize).Select(x => board[x, y])));
 		Quaternion q = table.transform.localRotation;
 		s.AppendLine(string.Format("table: ({0:0.000}, {1:0.000}, {2:0.000}, {3:0.000}) length {4:0.000}",
 			q.x, q.y, q.z, q.w, MathF.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w)));
